@@ -270,10 +270,14 @@ namespace VirtualHub_Control_Panel
         }
 
         /// <summary>
-        /// Has an empty body, so the started and stopped notices routed through it show nothing.
+        /// Shows the started and stopped notices as a balloon on the tray icon.
         /// </summary>
         public void NotifyMessage(string title, string message)
         {
+            this.notifyIcon.BalloonTipTitle = title;
+            this.notifyIcon.BalloonTipText = message;
+            this.notifyIcon.BalloonTipIcon = ToolTipIcon.Info;
+            this.notifyIcon.ShowBalloonTip(5000);
         }
 
         /// <summary>
@@ -393,8 +397,8 @@ namespace VirtualHub_Control_Panel
         /// <summary>
         /// Mirrors StartVirtualHub, but the first service wait is 5 seconds. On the process path it
         /// kills the stored process and ignores InvalidOperationException, which Kill raises when
-        /// the process has already exited. vhubProcess is left set, and StartVirtualHub depends on
-        /// a later UpdateState, such as BuildContextMenu's, to clear it.
+        /// the process has already exited. vhubProcess is then cleared, so that a StartVirtualHub
+        /// that follows, as in Restart, launches a new one.
         /// </summary>
         public void StopVirtualHub()
         {
@@ -428,6 +432,7 @@ namespace VirtualHub_Control_Panel
                     catch (InvalidOperationException)
                     {
                     }
+                    this.vhubProcess = null;
                 }
             }
 
