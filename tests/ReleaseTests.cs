@@ -83,10 +83,12 @@ namespace Tests
         }
 
         [Fact]
-        public void ReleaseWindowIgnoresTheVersionAndTurnsChecksOff()
+        public void CheckForUpdatesOpensTheWindowThatIgnoresTheVersionAndTurnsChecksOff()
         {
-            YAppReleaseManager manager = new VhubControl(new NotifyIcon()).AppReleaseManager;
-            manager.OpenNewReleaseForm();
+            Form1 configure = new Form1 { VHubManager = new VhubControl(new NotifyIcon()) };
+            configure.Show();
+            ((Button)configure.Controls["checkUpdatesButton"]).PerformClick();
+            configure.Close();
             Form window = Application.OpenForms.OfType<NewReleaseForm>().Single();
             ((CheckBox)window.Controls["checkUpdateCheckBox"]).Checked = false;
             Assert.False(Settings.Default.checkUpdate);
