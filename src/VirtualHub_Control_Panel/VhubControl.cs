@@ -361,7 +361,7 @@ namespace VirtualHub_Control_Panel
         public static string WriteToCrashLogFile(String crash_log)
         {
             DateTime dt1 = DateTime.Now;
-            const string fmt = "[yyyy-MM-dd/hh:mm:ss]";
+            const string fmt = "[yyyy-MM-dd/HH:mm:ss]";
             string now =  dt1.ToString(fmt);
             string log_path = Path.Combine(Path.GetTempPath(),"vhubControlCrash.txt");
             using (StreamWriter crash_file = new StreamWriter(log_path, true)) {
@@ -618,6 +618,7 @@ namespace VirtualHub_Control_Panel
             this.notifyIcon.BalloonTipText = " A new version of the VirtualHub is available.\n Click here to download it.";
             this.notifyIcon.BalloonTipIcon = ToolTipIcon.Info;
             this.notifyIcon.BalloonTipTitle = "New VirtualHub";
+            this.notifyIcon.BalloonTipClicked -= UpdateBallonClicked;
             this.notifyIcon.BalloonTipClicked += UpdateBallonClicked;
 
             this.notifyIcon.ShowBalloonTip(5000);
