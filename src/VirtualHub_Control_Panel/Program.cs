@@ -35,9 +35,9 @@ namespace VirtualHub_Control_Panel
                 {
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
-                    CustomApplicationContext a = new CustomApplicationContext(openConfig);
-                    Application.AddMessageFilter(a);
-                    Application.Run(a);
+                    CustomApplicationContext context = new CustomApplicationContext(openConfig);
+                    Application.AddMessageFilter(context);
+                    Application.Run(context);
                 }
                 catch (System.Exception e)
                 {
