@@ -360,9 +360,8 @@ namespace VirtualHub_Control_Panel
         /// </summary>
         public static string WriteToCrashLogFile(String crash_log)
         {
-            DateTime dt1 = DateTime.Now;
             const string fmt = "[yyyy-MM-dd/HH:mm:ss]";
-            string now =  dt1.ToString(fmt);
+            string now = DateTime.Now.ToString(fmt);
             string log_path = Path.Combine(Path.GetTempPath(),"vhubControlCrash.txt");
             using (StreamWriter crash_file = new StreamWriter(log_path, true)) {
                crash_file.WriteLine("---" + now + "---\n");
@@ -565,8 +564,7 @@ namespace VirtualHub_Control_Panel
             using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse())
             using (System.IO.Stream stream = response.GetResponseStream())
             using (System.IO.StreamReader reader = new System.IO.StreamReader(stream)) {
-                string httpContent = reader.ReadToEnd();
-                return httpContent;
+                return reader.ReadToEnd();
             }
         }
 
